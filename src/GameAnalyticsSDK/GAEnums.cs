@@ -1,0 +1,34 @@
+namespace GameAnalyticsSDK
+{
+	public enum GAGender
+	{
+		Undefined,
+		male,
+		female
+	}
+
+	public enum GAResourceFlowType
+	{
+		Undefined,
+		Source,
+		Sink
+	}
+
+	public enum GAProgressionStatus
+	{
+		Undefined,
+		Start,
+		Complete,
+		Fail
+	}
+
+	public enum GAErrorSeverity
+	{
+		Undefined,
+		Debug,
+		Info,
+		Warning,
+		Error,
+		Critical
+	}
+}
