@@ -224,9 +224,12 @@ public class Player : MonoBehaviour {
 
                 OpenMouth();
 
-                GameManager.Instance.setMyPlayerScore((int)score);
+                if (isMyPlayer)
+                {
+                    GameManager.Instance.setMyPlayerScore((int)score);
 
-                adController.current.showAd();
+                    adController.current.showAd();
+                }
 
             }
             CollisionMap.Instance.getGrid(headLastVisitedI, headLastVisitedJ, PLAYER_ID);
@@ -415,7 +418,10 @@ public class Player : MonoBehaviour {
 
         headTransform.position = headPlace;
         SetRotation();
-        _camera.transform.position = headPlace + new Vector3(0, 0, -10);
+        if (isMyPlayer)
+        {
+            _camera.transform.position = headPlace + new Vector3(0, 0, -10);
+        }
     }
 
     private void enableDisableNearPlayersLineRenderers()
