@@ -116,6 +116,11 @@ public class GameTests
         Assert.Equal(Constants.NORMAL_STEP_VALUE, player.step); // no boost without score
         CollisionMap.Instance.putCollectable((int)head.x + 1, (int)head.y);
         Frames(10);
+        int n = Constants.MAP_SIZE;
+        for (int c = 0; c < n * n; c++)
+        {
+            if (map[c / n, c % n] == Constants.COLLECTABLE) CollisionMap.Instance.release(c / n, c % n); // the new one is not in the way
+        }
         Input.PressKey(KeyCode.Space);
         Frames(20);
         Assert.Equal(Constants.FAST_STEP_VALUE, player.step);
