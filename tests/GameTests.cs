@@ -148,25 +148,25 @@ public class GameTests
     public void CollisionRules()
     {
         Play(false, 1);
-        var map = CollisionMap.Instance;
+        var collisionMap = CollisionMap.Instance;
         Player bot = gm.getIfThereIsAPlayer(2);
-        Assert.Equal(CollisionResultType.NOTHING, map.checkIfHitSomething(0, 0, player));
+        Assert.Equal(CollisionResultType.NOTHING, collisionMap.checkIfHitSomething(0, 0, player));
 
-        map.putCollectable(0, 0);
-        Assert.Equal(CollisionResultType.HIT_A_COLLECTABLE, map.checkIfHitSomething(0, 0, player));
+        collisionMap.putCollectable(0, 0);
+        Assert.Equal(CollisionResultType.HIT_A_COLLECTABLE, collisionMap.checkIfHitSomething(0, 0, player));
         Assert.Equal(2, Cells(Constants.COLLECTABLE));
 
         Vector3 botTail = bot.capturedGrids[0];
-        Assert.Equal(CollisionResultType.HIT_AND_DIED, map.checkIfHitSomething((int)botTail.x, (int)botTail.y, player));
+        Assert.Equal(CollisionResultType.HIT_AND_DIED, collisionMap.checkIfHitSomething((int)botTail.x, (int)botTail.y, player));
         Assert.Equal(GameState.MENU, gm.gameState);
 
         gm.startGame(false);
         Vector3 myTail = player.capturedGrids[0];
-        Assert.Equal(CollisionResultType.HIT_AND_DIED, map.checkIfHitSomething((int)myTail.x, (int)myTail.y, player));
+        Assert.Equal(CollisionResultType.HIT_AND_DIED, collisionMap.checkIfHitSomething((int)myTail.x, (int)myTail.y, player));
         Assert.Equal(GameState.MENU, gm.gameState);
 
         gm.startGame(false);
-        Assert.Equal(CollisionResultType.HIT_AND_KILLED, map.checkIfHitSomething((int)Head().x, (int)Head().y, bot));
+        Assert.Equal(CollisionResultType.HIT_AND_KILLED, collisionMap.checkIfHitSomething((int)Head().x, (int)Head().y, bot));
         Assert.Equal(GameState.MENU, gm.gameState);
         Assert.Equal(0, Cells(1));
     }
