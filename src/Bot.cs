@@ -3,11 +3,6 @@ using UnityEngine;
 // another snake, steered by the game; it moves with Player's Update
 public class Bot : Player
 {
-    // Unity calls only this Start, so Player.Start does not make this snake mine
-    void Start()
-    {
-    }
-
     void LateUpdate()
     {
         if (GameManager.Instance.gameState != GameState.INGAME || isChangeDirectionRequested || !isTappingAllowed())

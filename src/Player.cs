@@ -68,8 +68,11 @@ public class Player : MonoBehaviour {
 	
 	void Start ()
     {
-        isMyPlayer = true;
-        PLAYER_ID = 1;
+        if (this == GameManager.Instance.player)
+        {
+            isMyPlayer = true;
+            PLAYER_ID = 1;
+        }
     }
 
     public void born()

@@ -175,6 +175,7 @@ public class GameTests
     public void ABotThatDiesIsBackElsewhere()
     {
         Play(false, 1);
+        Frames(1); // the bot's first frame
         Player bot = gm.getIfThereIsAPlayer(2);
         var oldCells = bot.capturedGrids.ToList();
         bot.die();
