@@ -181,7 +181,7 @@ public class Player : MonoBehaviour {
     {
         FRAME_INDEX++;
 
-        if (FRAME_INDEX % 20 == 0)
+        if (isMyPlayer && FRAME_INDEX % 20 == 0)
         {
             if (headLastVisitedI != -1 || headLastVisitedJ != -1)
                 enableDisableNearPlayersLineRenderers();

@@ -206,6 +206,9 @@ public class GameTests
         Frames(1);
         Assert.True(near.GetComponent<LineRenderer>().enabled);
         Assert.False(far.GetComponent<LineRenderer>().enabled);
+        far.enabled = false; // stands still
+        Frames(19);
+        Assert.True(near.GetComponent<LineRenderer>().enabled); // no other snake's check hides it
     }
 
     bool IsNear(Player other)
