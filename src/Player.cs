@@ -245,7 +245,7 @@ public class Player : MonoBehaviour {
             DO_NOT_EAT_FROM_TAIL_FRAME = 0;
             if (lastIndex >= 2)
             {
-                float EXTRA_WHILE_TURNING = 0;
+                float EXTRA_WHILE_FAST = 0;
                 if (isInSpecialMode)
                 {
                     int val = 1;
@@ -263,24 +263,24 @@ public class Player : MonoBehaviour {
 
                     if (calculateTotalLength() > 3)
                     {
-                        EXTRA_WHILE_TURNING = Constants.NORMAL_STEP_VALUE /  2;
+                        EXTRA_WHILE_FAST = Constants.NORMAL_STEP_VALUE /  2;
                     }
                 }
 
                 if (tailPlace.x == beforeTailPlace.x)
                 {
                     //vertical
-                    if (Mathf.Abs(tailPlace.y - beforeTailPlace.y) < ONE_TIME_EAT_EXTRA_FROM_TAIL + EXTRA_WHILE_TURNING)
+                    if (Mathf.Abs(tailPlace.y - beforeTailPlace.y) < ONE_TIME_EAT_EXTRA_FROM_TAIL + EXTRA_WHILE_FAST)
                     {
                         tailPlace.y = beforeTailPlace.y;
                     }
                     else if (tailPlace.y >= beforeTailPlace.y)
                     {
-                        tailPlace.y -= (step + ONE_TIME_EAT_EXTRA_FROM_TAIL + EXTRA_WHILE_TURNING);
+                        tailPlace.y -= (step + ONE_TIME_EAT_EXTRA_FROM_TAIL + EXTRA_WHILE_FAST);
                     }
                     else
                     {
-                        tailPlace.y += (step + ONE_TIME_EAT_EXTRA_FROM_TAIL + EXTRA_WHILE_TURNING);
+                        tailPlace.y += (step + ONE_TIME_EAT_EXTRA_FROM_TAIL + EXTRA_WHILE_FAST);
                     }
                     if (tailLastVisitedJ != getCorrectedVersion(tailPlace).y)
                     {
@@ -299,17 +299,17 @@ public class Player : MonoBehaviour {
                 else
                 {
                     //horizontal
-                    if (Mathf.Abs(tailPlace.x - beforeTailPlace.x) < ONE_TIME_EAT_EXTRA_FROM_TAIL + EXTRA_WHILE_TURNING)
+                    if (Mathf.Abs(tailPlace.x - beforeTailPlace.x) < ONE_TIME_EAT_EXTRA_FROM_TAIL + EXTRA_WHILE_FAST)
                     {
                         tailPlace.x = beforeTailPlace.x;
                     }
                     else if (tailPlace.x >= beforeTailPlace.x)
                     {
-                        tailPlace.x -= (step + ONE_TIME_EAT_EXTRA_FROM_TAIL + EXTRA_WHILE_TURNING);
+                        tailPlace.x -= (step + ONE_TIME_EAT_EXTRA_FROM_TAIL + EXTRA_WHILE_FAST);
                     }
                     else
                     {
-                        tailPlace.x += (step + ONE_TIME_EAT_EXTRA_FROM_TAIL + EXTRA_WHILE_TURNING);
+                        tailPlace.x += (step + ONE_TIME_EAT_EXTRA_FROM_TAIL + EXTRA_WHILE_FAST);
                     }
 
                     if (tailLastVisitedI != getCorrectedVersion(tailPlace).x)
