@@ -192,12 +192,12 @@ public class Player : MonoBehaviour {
             return;
         }
 
-        int lastIndex = turningPoints.Count;
+        int turningPointsCount = turningPoints.Count;
 
         Vector3 tailPlace = turningPoints[0];
         Vector3 beforeTailPlace = turningPoints[1];
 
-        Vector3 headPlace = turningPoints[lastIndex - 1];
+        Vector3 headPlace = turningPoints[turningPointsCount - 1];
         Vector3 correctedVersion = getCorrectedVersion(headPlace);
 
         int x = (int)correctedVersion.x;
@@ -243,7 +243,7 @@ public class Player : MonoBehaviour {
         if (DO_NOT_EAT_FROM_TAIL_FRAME <= 0)
         {
             DO_NOT_EAT_FROM_TAIL_FRAME = 0;
-            if (lastIndex >= 2)
+            if (turningPointsCount >= 2)
             {
                 float EXTRA_WHILE_FAST = 0;
                 if (isInSpecialMode)
